@@ -22,8 +22,8 @@ namespace CMIOApp.Services {
 		/// The three project operations report success as a bool; ProjectLoad and ProjectSave take
 		/// a file path.
 		/// </summary>
-		bool ProjectLoad(string filename);
-		bool ProjectSave(string filename);
+		bool ProjectLoad(string fileName);
+		bool ProjectSave(string fileName);
 		bool ProjectNew();
 
 		void AddAxis();

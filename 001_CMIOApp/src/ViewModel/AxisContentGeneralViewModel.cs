@@ -1,4 +1,4 @@
-using CMIOApp.Models.Model;
+using CMIOApp.Model;
 using CMIOApp.Services;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
-using CMIOApp.Models.Model;
+using CMIOApp.Model;
 using CMIOApp.Services;
 
 

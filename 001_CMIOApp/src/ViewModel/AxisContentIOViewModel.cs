@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
-using CMIOApp.Models.Model;
+using CMIOApp.Model;
 using CMIOApp.Services;
 
 namespace CMIOApp.ViewModel

@@ -2,10 +2,9 @@ using System;
 using CMIOApp.View;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
-using CMIOApp.Models.Model;
+using CMIOApp.Model;
 using System.Windows;
 using CMIOApp.View.Dialogs;
-using ArctionWpfMaterialSampleApplication.View.Templates;
 using MaterialDesignThemes.Wpf;
 using CMIOApp.Services;
 

@@ -37,7 +37,7 @@ namespace CMIOApp.ViewModel
 
         protected abstract void EndSelectedAxisChanged();
         protected abstract void BeginSelectedAxisChanged();
-        protected Axis dummyAxis = new Axis(null);
+        protected Axis dummyAxis = new Axis((string)null);
         protected MotorParameters motorParameters = new MotorParameters();
 
         protected MyViewModelBase(IDataService dataService)

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace CMIOApp
+{
+    public partial class App : Application
+    {
+    }
+}
