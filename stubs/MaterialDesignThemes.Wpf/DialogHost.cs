@@ -36,6 +36,8 @@ namespace MaterialDesignThemes.Wpf
 
         private static readonly List<DialogHost> loadedHosts = new List<DialogHost>();
 
+        private static readonly ControlTemplate template;
+
         private DialogSession session;
         private TaskCompletionSource<object> result;
         private DialogClosingEventHandler closingHandler;
@@ -69,11 +71,13 @@ namespace MaterialDesignThemes.Wpf
             shade.AppendChild(card);
             root.AppendChild(shade);
 
-            TemplateProperty.OverrideMetadata(typeof(DialogHost), new FrameworkPropertyMetadata(new ControlTemplate(typeof(DialogHost)) { VisualTree = root }));
+            template = new ControlTemplate(typeof(DialogHost)) { VisualTree = root };
         }
 
         public DialogHost()
         {
+            // Set here, so that no theme style for ContentControl replaces it.
+            Template = template;
             CommandBindings.Add(new CommandBinding(CloseDialogCommand, (s, e) => CloseDialog(e.Parameter)));
             Loaded += (s, e) => { if (!loadedHosts.Contains(this)) loadedHosts.Add(this); };
             Unloaded += (s, e) => loadedHosts.Remove(this);
