@@ -22,6 +22,11 @@ namespace CMIOManager
         /// </summary>
         internal event Action<string, string> AnswerReceived;
 
+        /// <summary>
+        /// The open port's events, such as its name leaving the system's list.
+        /// </summary>
+        internal event EventHandler<PortEventArgs> PortEvent;
+
         private static readonly Regex answerPattern = new Regex(@"^([A-Z]+\d*)\.1=(.*)$");
 
         private ICMLPort port;
@@ -38,6 +43,7 @@ namespace CMIOManager
             Close();
             port = newPort;
             port.CMLReceived += Port_CMLReceived;
+            port.PortEvent += Port_PortEvent;
             try
             {
                 port.CMLConnect(ci);
@@ -54,6 +60,7 @@ namespace CMIOManager
             if (port == null) return;
 
             port.CMLReceived -= Port_CMLReceived;
+            port.PortEvent -= Port_PortEvent;
             port.Dispose();
             port = null;
             line.Clear();
@@ -90,6 +97,11 @@ namespace CMIOManager
                 throw new TimeoutException("No answer to " + command.Trim());
             }
             return await answer.Task.ConfigureAwait(false);
+        }
+
+        private void Port_PortEvent(object sender, PortEventArgs e)
+        {
+            PortEvent?.Invoke(this, e);
         }
 
         private void Port_CMLReceived(object sender, CMLReceivedEventArgs e)

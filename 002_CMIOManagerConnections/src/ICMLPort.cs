@@ -39,11 +39,9 @@ namespace CMIOManager.Connections
         public PortEventArgs(PortEvents portEvent, int value)
         {
             Event = portEvent;
-            Value = value;
         }
 
         public PortEvents Event { get; private set; }
-        public int Value { get; private set; }
     }
 
     public enum ConnectionType

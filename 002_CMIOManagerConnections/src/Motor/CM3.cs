@@ -69,6 +69,7 @@ namespace CMIOManager.Motor
         {
             CML = new CMLChannel();
             CML.AnswerReceived += CML_AnswerReceived;
+            CML.PortEvent += CML_PortEvent;
             MotorParameters = new MotorParameters();
             EnablePolling = true;
         }
@@ -157,7 +158,6 @@ namespace CMIOManager.Motor
             if (ci.Type == ConnectionType.IP) port = new IPConnection();
             else port = new SerialPortConnection();
 
-            port.PortEvent += Port_PortEvent;
             CML.Open(port, ci);
             ConnectionInfo = ci;
             IsPortOpen = true;
@@ -179,7 +179,7 @@ namespace CMIOManager.Motor
             IsEnabled = false;
         }
 
-        private void Port_PortEvent(object sender, PortEventArgs e)
+        private void CML_PortEvent(object sender, PortEventArgs e)
         {
             if (e.Event == PortEvents.PORT_NOT_IN_LIST) Disconnect();
         }
