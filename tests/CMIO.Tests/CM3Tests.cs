@@ -134,6 +134,22 @@ namespace CMIO.Tests
         }
 
         [Fact]
+        public void PolledInputsReachInputStatus()
+        {
+            var cm = fixture.Connect();
+            fixture.Motor.Execute("IN.1=0");
+            bool raised = false;
+            cm.PropertyChanged += (s, e) => raised |= e.PropertyName == "InputStatus";
+
+            fixture.Motor.Execute("IN.1=42");
+            MotorFixture.WaitFor(() => raised);
+            var inputs = cm.InputStatus;
+            Assert.Equal(new[] { 0, 1, 0, 1, 0, 1 }, new[] { inputs.IN1, inputs.IN2, inputs.IN3, inputs.IN4, inputs.IN5, inputs.IN6 });
+            fixture.Motor.Execute("IN.1=0");
+            cm.Disconnect();
+        }
+
+        [Fact]
         public void RecordEditsReachTheMotorOnlyWhileEnabled()
         {
             var cm = fixture.Connect();

@@ -63,6 +63,7 @@ namespace CMIOManager.Motor
         private bool connected, isPortOpen, isResponding, isEnabled, isError;
         private MotorSeries attachedSeries;
         private string motorFirmware = "", motorSerialNumber = "";
+        private int inputBits;
         private InputStatus inputStatus = new InputStatus(0);
 
         public CM3()
@@ -240,11 +241,10 @@ namespace CMIOManager.Motor
             IsEnabled = fields[0] != 0;
             IsError = fields[1] != 0;
 
-            var inputs = new InputStatus(fields[2]);
-            if (inputs.IN1 != inputStatus.IN1 || inputs.IN2 != inputStatus.IN2 || inputs.IN3 != inputStatus.IN3 ||
-                inputs.IN4 != inputStatus.IN4 || inputs.IN5 != inputStatus.IN5 || inputs.IN6 != inputStatus.IN6)
+            if (fields[2] != inputBits)
             {
-                InputStatus = inputs;
+                inputBits = fields[2];
+                InputStatus = new InputStatus(inputBits);
             }
         }
 
