@@ -101,7 +101,7 @@ namespace CM3Motor
                         case "(": Servo = true; return "";
                         case ")": Servo = false; moving = false; return "";
                         case "*": Alarm = false; return "";
-                        case "]": moving = false; return "";
+                        case "]": return Stop();
                         case "|": return Move(0, double.MaxValue);
                         case "|2": position = 0; moving = false; return "";
                         case "|4": Servo = false; Alarm = false; moving = false; return "";
