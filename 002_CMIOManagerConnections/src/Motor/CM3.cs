@@ -202,8 +202,9 @@ namespace CMIOManager.Motor
                         if (!token.IsCancellationRequested) SetStatus(status);
                     }
                 }
-                catch (TimeoutException)
+                catch (Exception)
                 {
+                    // No answer, or one that cannot be read: the loop goes on.
                     if (!token.IsCancellationRequested) IsResponding = false;
                 }
 
