@@ -44,9 +44,9 @@ namespace MaterialDesignThemes.Wpf
 
         static DialogHost()
         {
-            // The content, and over it a shaded layer that shows the dialog while IsOpen.
+            // The content, disabled while IsOpen, and over it a shaded layer that shows the dialog.
             var root = new FrameworkElementFactory(typeof(Grid));
-            root.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter)));
+            root.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter), "Content"));
 
             var shade = new FrameworkElementFactory(typeof(Border));
             shade.SetValue(Border.BackgroundProperty, new SolidColorBrush(Color.FromArgb(0x80, 0, 0, 0)));
@@ -72,6 +72,7 @@ namespace MaterialDesignThemes.Wpf
             root.AppendChild(shade);
 
             template = new ControlTemplate(typeof(DialogHost)) { VisualTree = root };
+            template.Triggers.Add(new Trigger { Property = IsOpenProperty, Value = true, Setters = { new Setter(IsEnabledProperty, false, "Content") } });
         }
 
         public DialogHost()
@@ -118,9 +119,9 @@ namespace MaterialDesignThemes.Wpf
 
         /// <summary>
         /// Shows content in the host named dialogIdentifier; the task ends with the parameter the
-        /// dialog is closed with.
+        /// dialog is closed with. An error, as in the package, ends up in that task.
         /// </summary>
-        public static Task<object> Show(object content, object dialogIdentifier, DialogOpenedEventHandler openedEventHandler, DialogClosingEventHandler closingEventHandler)
+        public static async Task<object> Show(object content, object dialogIdentifier, DialogOpenedEventHandler openedEventHandler, DialogClosingEventHandler closingEventHandler)
         {
             DialogHost host = Find(dialogIdentifier);
             if (host.IsOpen) throw new InvalidOperationException("The DialogHost is already open.");
@@ -130,7 +131,7 @@ namespace MaterialDesignThemes.Wpf
             host.SetCurrentValue(IsOpenProperty, true);
             Task<object> task = host.result.Task;
             openedEventHandler?.Invoke(host, new DialogOpenedEventArgs(host.session));
-            return task;
+            return await task;
         }
 
         public static bool IsDialogOpen(object dialogIdentifier)
@@ -157,6 +158,7 @@ namespace MaterialDesignThemes.Wpf
             {
                 host.session = new DialogSession(host);
                 host.result = new TaskCompletionSource<object>();
+                CommandManager.InvalidateRequerySuggested();
             }
             else
             {
@@ -191,6 +193,7 @@ namespace MaterialDesignThemes.Wpf
         public void UpdateContent(object content)
         {
             owner.SetCurrentValue(DialogHost.DialogContentProperty, content);
+            CommandManager.InvalidateRequerySuggested();
         }
 
         public void Close()

@@ -70,6 +70,25 @@ namespace CMIO.Tests
         }
 
         [Fact]
+        public void TheTerminalViewFollowsTheSelectedAxis()
+        {
+            // Made without its constructor, whose error path needs WPF, which Mono has not.
+            var dataService = (DataService)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DataService));
+            var x = new Axis("X");
+            var y = new Axis("Y");
+            dataService.SelectedAxis = x;
+
+            // As a tree item does: the view first, then its axis.
+            dataService.SelectedView = CMIOApp.ViewModel.Views.Terminal;
+            dataService.SelectedAxis = y;
+
+            Assert.True(y.InTerminalView);
+            Assert.False(y.Motor.EnablePolling);
+            Assert.False(x.InTerminalView);
+            Assert.True(x.Motor.EnablePolling);
+        }
+
+        [Fact]
         public void MotionDataRecordKeepsValuesInsideItsLimits()
         {
             var record = new MotionDataRecord(0) { PositionLimit = 1000, SpeedLimit = 50 };

@@ -28,6 +28,24 @@ namespace CMIO.Tests
         }
 
         [Fact]
+        public void OnlyANewValueRaisesAChange()
+        {
+            var parameters = new MotorParameters();
+            var changes = new List<string>();
+            parameters.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            parameters.Resolution.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+
+            parameters.MotorPartNumber = parameters.MotorPartNumber;
+            parameters.MotorType = parameters.MotorType;
+            parameters.Resolution.Resolution = parameters.Resolution.Resolution;
+            parameters.Resolution.SpeedUnit = parameters.Resolution.SpeedUnit;
+            Assert.Empty(changes);
+
+            parameters.MotorPartNumber = 3;
+            Assert.Equal(new[] { "MotorPartNumber" }, changes);
+        }
+
+        [Fact]
         public void LimitsFollowResolutionAndSpeedUnit()
         {
             var resolution = new MotorParameters().Resolution;

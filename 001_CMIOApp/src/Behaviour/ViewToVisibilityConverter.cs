@@ -9,16 +9,15 @@ namespace CMIOApp.Behaviour {
 		#region Convert Methods
 
 		/// <summary>
-		/// Returns Visibility names as strings for the binding to convert. The result is Visible
-		/// only when the bound view equals the parameter.
+		/// Returns Visible only when the bound view equals the parameter, else Collapsed.
 		/// </summary>
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-			if (!value.Equals(parameter)) return "Collapsed";
-			return "Visible";
+			if (!value.Equals(parameter)) return Visibility.Collapsed;
+			return Visibility.Visible;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-			if (!value.Equals("Visible")) return System.Windows.Data.Binding.DoNothing;
+			if (!value.Equals(Visibility.Visible)) return System.Windows.Data.Binding.DoNothing;
 			return parameter;
 		}
 

@@ -63,7 +63,14 @@ namespace CMIOApp.Services
                 // selection or raise the event.
                 if (!Object.Equals(axis, value))
                 {
+                    // The axis left is polled again, and the new one follows the selected view.
+                    if (axis != null && axis.InTerminalView)
+                    {
+                        axis.Motor.EnablePolling = true;
+                        axis.InTerminalView = false;
+                    }
                     axis = value;
+                    SelectedView = selectedView;
                     RaisePropertyChanged("SelectedAxis");
                 }
             }

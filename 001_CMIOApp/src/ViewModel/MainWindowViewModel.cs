@@ -81,6 +81,7 @@ namespace CMIOApp.ViewModel
             set
             {
                 Set(ref fileName, value);
+                fileNameAndPath = value;
             }
         }
         public string RecentFile1

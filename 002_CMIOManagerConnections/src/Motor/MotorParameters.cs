@@ -49,7 +49,7 @@ namespace CMIOManager.Motor
         public int MotorPartNumber
         {
             get { return motorPartNumber; }
-            set { motorPartNumber = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MotorPartNumber))); }
+            set { if (motorPartNumber == value) return; motorPartNumber = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MotorPartNumber))); }
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace CMIOManager.Motor
         public int MotorType
         {
             get { return motorType; }
-            set { motorType = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MotorType))); }
+            set { if (motorType == value) return; motorType = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MotorType))); }
         }
 
         [DataMember] public int SpeedOverride { get; set; }
@@ -139,14 +139,14 @@ namespace CMIOManager.Motor
         public int Resolution
         {
             get { return resolution; }
-            set { resolution = value; RaiseChanged(nameof(Resolution)); RaiseChanged(nameof(PositionLimit)); RaiseChanged(nameof(SpeedLimit)); }
+            set { if (resolution == value) return; resolution = value; RaiseChanged(nameof(Resolution)); RaiseChanged(nameof(PositionLimit)); RaiseChanged(nameof(SpeedLimit)); }
         }
 
         [DataMember]
         public int SpeedUnit
         {
             get { return speedUnit; }
-            set { speedUnit = value; RaiseChanged(nameof(SpeedUnit)); RaiseChanged(nameof(SpeedLimit)); }
+            set { if (speedUnit == value) return; speedUnit = value; RaiseChanged(nameof(SpeedUnit)); RaiseChanged(nameof(SpeedLimit)); }
         }
 
         public int PositionLimit
