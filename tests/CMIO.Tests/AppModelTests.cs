@@ -54,11 +54,13 @@ namespace CMIO.Tests
             {
                 SimpleIoc.Default.Register<ISerializerService, DataContractSerializationService>();
             }
-            var axis = new Axis("Z");
+            var axis = new Axis("Z") { PositionUnit = "mm", SpeedUnit = "mm/s", AccelerationUnit = "mm/s²", IsSynchronised = true };
             axis.LocalMotorParameters.TorqueLimit = 55;
 
             var copy = new Axis(axis);
             Assert.Equal("Z Copy", copy.Name);
+            Assert.Equal(new[] { "mm", "mm/s", "mm/s²" }, new[] { copy.PositionUnit, copy.SpeedUnit, copy.AccelerationUnit });
+            Assert.True(copy.IsSynchronised);
             Assert.NotEqual(axis.Id, copy.Id);
             Assert.Equal(55, copy.LocalMotorParameters.TorqueLimit);
             Assert.Same(copy.LocalMotorParameters, copy.Motor.MotorParameters);

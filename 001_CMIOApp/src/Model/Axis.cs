@@ -79,6 +79,10 @@ namespace CMIOApp.Model
             // A copy must not share the source's Id.
             id = Guid.NewGuid();
             Name = axis.Name + " Copy";
+            PositionUnit = axis.PositionUnit;
+            SpeedUnit = axis.SpeedUnit;
+            AccelerationUnit = axis.AccelerationUnit;
+            IsSynchronised = axis.IsSynchronised;
             // Parameters go through the serializer service's Clone instead of reusing
             // axis.LocalMotorParameters.
             MotorParameters newParms = SimpleIoc.Default.GetInstance<ISerializerService>().Clone(axis.LocalMotorParameters);

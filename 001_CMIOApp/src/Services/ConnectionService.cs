@@ -59,6 +59,7 @@ namespace CMIOApp.Services
 
         private void Dispose(bool disposing)
         {
+            CMIOManager.Connections.Connections.Instance.PropertyChanged -= Instance_PropertyChanged;
         }
 
         #endregion

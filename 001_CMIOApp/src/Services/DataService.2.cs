@@ -27,11 +27,11 @@ namespace CMIOApp.Services
         {
             try
             {
-                Properties.Settings.Default.Reload();
-
-                // If the settings reload or project creation throws, the error goes to a message
-                // box and construction still completes.
                 project = new Project(null);
+
+                // If the settings reload throws, the error goes to a message box and construction
+                // still completes, with the new project.
+                Properties.Settings.Default.Reload();
             }
             catch (Exception ex)
             {

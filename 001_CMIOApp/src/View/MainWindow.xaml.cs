@@ -43,9 +43,9 @@ namespace CMIOApp.View
                     // the resource must match exactly.
                     if (finfo.Exists && Equals(finfo.Extension, Properties.Resources.Application_Ext))
                     {
-                        ServiceLocator.Current.GetInstance<IDataService>().ProjectLoad(finfo.FullName);
+                        bool loaded = ServiceLocator.Current.GetInstance<IDataService>().ProjectLoad(finfo.FullName);
                         // Apply filename to main model
-                        if (DataContext is MainWindowViewModel mvm)
+                        if (loaded && DataContext is MainWindowViewModel mvm)
                         {
                             mvm.FileName = finfo.FullName;
                         }

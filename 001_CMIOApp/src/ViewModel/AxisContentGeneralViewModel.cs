@@ -2,6 +2,7 @@ using CMIOApp.Model;
 using CMIOApp.Services;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Messaging;
 using System.Collections.ObjectModel;
 
 namespace CMIOApp.ViewModel
@@ -25,7 +26,7 @@ namespace CMIOApp.ViewModel
 
         /// <summary>
         /// Current bounds for the software limits; they widen with the limit unit in
-        /// SetSoftwareLimits.
+        /// SetSoftwareLimits, which each axis change and motor read runs with the stored unit.
         /// </summary>
         int absLimitPlus = 9999999;
         int absLimitMinus = -9999999;
@@ -33,6 +34,8 @@ namespace CMIOApp.ViewModel
         public AxisContentGeneralViewModel(IDataService dataService) : base(dataService)
         {
             Load();
+            // A read, a duplicate or defaults can bring another limit unit, and with it the bounds.
+            Messenger.Default.Register(this, (ReadFromMotorCompleteMessage m) => SetSoftwareLimits());
         }
 
         private void Load()
@@ -147,6 +150,8 @@ namespace CMIOApp.ViewModel
             {
                 // Stores the option index plus one, so index 0 becomes 1 and can never be mistaken
                 // for 0, which means disabled. Example: "Warn after moving" (1) enabled stores 2.
+                // The mode shown is remembered first, so disabling keeps the stored mode.
+                softwareLimit = SoftwareLimit;
                 motorParameters.SoftwareLimits.LimitSetting = value ? softwareLimit + 1 : 0;
                 RaisePropertyChanged();
             }
@@ -157,7 +162,8 @@ namespace CMIOApp.ViewModel
         {
             get
             {
-                return softwareLimit;
+                // The stored mode while enabled, the remembered one while disabled.
+                return IsSoftwareLimitsEnabled ? motorParameters.SoftwareLimits.LimitSetting - 1 : softwareLimit;
             }
             set
             {
@@ -251,7 +257,9 @@ namespace CMIOApp.ViewModel
             set
             {
                 // Enabling writes the remembered angle, which is never below 1, so the enabled
-                // state holds.
+                // state holds. The angle shown is remembered first, so disabling keeps the stored
+                // angle.
+                openLoopHoldingAngle = OpenLoopHoldingAngle;
                 motorParameters.OpenLoopHoldingAngle = value ? openLoopHoldingAngle : 0;
                 RaisePropertyChanged();
             }
@@ -262,7 +270,8 @@ namespace CMIOApp.ViewModel
         {
             get
             {
-                return openLoopHoldingAngle;
+                // The stored angle while enabled, the remembered one while disabled.
+                return IsOpenLoopEnabled ? motorParameters.OpenLoopHoldingAngle : openLoopHoldingAngle;
             }
             set
             {
@@ -317,6 +326,7 @@ namespace CMIOApp.ViewModel
 
         protected override void EndSelectedAxisChanged()
         {
+            SetSoftwareLimits();
         }
 
         protected override void BeginSelectedAxisChanged()

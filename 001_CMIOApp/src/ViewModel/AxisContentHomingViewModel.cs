@@ -14,7 +14,8 @@ namespace CMIOApp.ViewModel
     public class AxisContentHomingViewModel : MyViewModelBase
     {
         /// <summary>
-        /// Cached halves of the packed Type, used to rebuild it whenever either half changes.
+        /// The halves of the packed Type last set; each setter takes the other half from the
+        /// stored Type.
         /// </summary>
         private bool isOnPowerUpEnabled;
         private int originType;
@@ -75,8 +76,8 @@ namespace CMIOApp.ViewModel
                 Set(ref isOnPowerUpEnabled, value);
 
                 // Type = originType * 2 + flag. Example: origin type 3 with power-up on gives 7.
-                // Setting the flag uses the cached originType, not the stored Type.
-                motorParameters.OriginRoutine.Type = (originType * 2) + (isOnPowerUpEnabled ? 1 : 0);
+                // Setting the flag keeps the stored origin type.
+                motorParameters.OriginRoutine.Type = (OriginType * 2) + (isOnPowerUpEnabled ? 1 : 0);
             }
         }
 
@@ -92,9 +93,9 @@ namespace CMIOApp.ViewModel
             set
             {
                 originType = value;
-                // Rebuilt from the cached power-up flag; the stopper state is refreshed because it
+                // Rebuilt with the stored power-up flag; the stopper state is refreshed because it
                 // depends on the origin type.
-                motorParameters.OriginRoutine.Type = (originType * 2) + (isOnPowerUpEnabled ? 1 : 0);
+                motorParameters.OriginRoutine.Type = (originType * 2) + (IsOnPowerUpEnabled ? 1 : 0);
                 RaisePropertyChanged("IsTypeStopper");
             }
         }

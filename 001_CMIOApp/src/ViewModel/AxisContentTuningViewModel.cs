@@ -35,8 +35,7 @@ namespace CMIOApp.ViewModel
             SCurveMax = 1024;
             SCurveMin = 1;
             SCurve = 512;
-            // Runs after SCurve = 512 has already written 512 into SCurveGain, and then overwrites
-            // it with 0, so the S-curve starts disabled.
+            // The S-curve starts disabled, with 512 remembered for when it is enabled.
             IsSCurveEnabled = false;
 
 
@@ -98,7 +97,9 @@ namespace CMIOApp.ViewModel
             set
             {
                 // Enabling writes back the last SCurve value. Disabling stores 0, which also makes
-                // this property read false.
+                // this property read false. The value shown is remembered first, so disabling
+                // keeps the stored gain.
+                sCurve = SCurve;
                 motorParameters.GainSettings.SCurveGain = value? sCurve: 0;
                 RaisePropertyChanged();
             }
@@ -108,7 +109,8 @@ namespace CMIOApp.ViewModel
         {
             get
             {
-                return sCurve;
+                // The stored gain while enabled, the remembered value while disabled.
+                return IsSCurveEnabled ? motorParameters.GainSettings.SCurveGain : sCurve;
             }
             set
             {
@@ -116,10 +118,9 @@ namespace CMIOApp.ViewModel
                 Utilities.CheckLimits(ref value, 1, 1024);
                 Set<int>(ref sCurve, value);
 
-                // Writes the gain even when the S-curve is disabled, so changing SCurve while it
-                // is disabled turns it on and IsSCurveEnabled becomes true without raising a
-                // change notification.
-                motorParameters.GainSettings.SCurveGain = value; 
+                // Writes the gain only while the S-curve is enabled; while disabled the value is
+                // remembered for enabling.
+                if (IsSCurveEnabled) motorParameters.GainSettings.SCurveGain = value; 
             }
         }
         public int SCurveMax { get; set; }

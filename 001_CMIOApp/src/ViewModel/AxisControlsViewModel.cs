@@ -367,13 +367,13 @@ namespace CMIOApp.ViewModel
 
         protected override void BeginSelectedAxisChanged()
         {
-           
+            axis.PropertyChanged -= Axis_PropertyChanged;
+            axis.Motor.PropertyChanged -= Motor_PropertyChanged;
         }
 
         protected override void EndSelectedAxisChanged()
         {
-            // Handlers are added here on every axis change and never removed from the previous
-            // axis, so its events keep reaching this view model.
+            // Handlers move here from the previous axis, which BeginSelectedAxisChanged left.
             axis.PropertyChanged += Axis_PropertyChanged;
             axis.Motor.PropertyChanged += Motor_PropertyChanged;
             ConnectPortCommand.RaiseCanExecuteChanged();
@@ -437,9 +437,9 @@ namespace CMIOApp.ViewModel
                 {
                     axis.Motor.Disconnect();
                 }
-                catch
+                catch (Exception e)
                 {
-                    MessageBox.Show("Port not available");
+                    MessageBox.Show(e.Message);
                 }
             }
 

@@ -215,13 +215,14 @@ namespace CMIOApp.ViewModel
             ChangeTypeMessage = $"Change from {CMTypes[oldType]} to {CMTypes[newType]}?";
             //show dialog
             var result = await DialogHost.Show(new View.Dialogs.ChangeMotorTypeDialog(), "RootDialog", ClosingEventHandler);
-            // A result of 0 means declined: restore the previous type without running the CMType
-            // setter again, which would reopen the dialog.
+            // A result of 0 means declined or failed: restore the previous type without running
+            // the CMType setter again, which would reopen the dialog.
             if(result is int)
             {
                 int iresult = (int)result;
                 if(iresult == 0)
                 {
+                    motorParameters.MotorType = oldType;
                     cmType = oldType;
                     RaisePropertyChanged("CMType");
                 }
@@ -245,9 +246,10 @@ namespace CMIOApp.ViewModel
             // UI thread.
             eventArgs.Cancel();
             eventArgs.Session.UpdateContent(new View.Dialogs.ProgressDialog());
-            // Close with 2 on the UI thread once ChangeType finishes, whether it succeeded or
-            // failed; 2 is neither 0 nor 1, so the old type is not restored.
-            Task.Run(()=> axis.ChangeType(cmType)).ContinueWith((t, _)=> eventArgs.Session.Close(2), null, TaskScheduler.FromCurrentSynchronizationContext());
+            // Close on the UI thread once ChangeType finishes: with 2 when it succeeded, which is
+            // neither 0 nor 1, so the new type stays; with 0 when it failed, so the old type is
+            // restored.
+            Task.Run(()=> axis.ChangeType(cmType)).ContinueWith((t, _)=> eventArgs.Session.Close(t.IsFaulted ? 0 : 2), null, TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 }

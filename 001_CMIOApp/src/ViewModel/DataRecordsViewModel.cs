@@ -133,7 +133,8 @@ namespace CMIOApp.ViewModel
 
         private void LoadMotionDataRecordList()
         {
-            // Subscribes again on every load, so Resolution handlers pile up with repeated reads.
+            // Subscribes once however often the list is loaded.
+            motorParameters.Resolution.PropertyChanged -= Resolution_PropertyChanged;
             motorParameters.Resolution.PropertyChanged += Resolution_PropertyChanged;
 
             motionDataRecordList = new ObservableCollection<MotionDataRecord>();
@@ -171,6 +172,8 @@ namespace CMIOApp.ViewModel
         private void Mdr_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             MotionDataRecord mdr = sender as MotionDataRecord;
+            // The row marking is no edit of the record.
+            if (e.PropertyName == nameof(MotionDataRecord.InputActive)) return;
 
             // RecordNumber doubles as the index into MotionRecords, so rows must be numbered from
             // 0 in list order.

@@ -179,6 +179,7 @@ namespace CMIOApp.ViewModel
         private void ProjectOpen()
         {
             IsDrawerOpen = false;
+            string chosenFile;
             using (var openFD = new WinForms.OpenFileDialog())
             {
                 string currentDir = Properties.Settings.Default.ProjectFilePath;
@@ -192,7 +193,7 @@ namespace CMIOApp.ViewModel
 
                 if (openFD.ShowDialog() == WinForms.DialogResult.OK)
                 {
-                    fileNameAndPath = openFD.FileName;
+                    chosenFile = openFD.FileName;
                 }
                 else
                 {
@@ -201,20 +202,25 @@ namespace CMIOApp.ViewModel
             }
 
             // Remember the folder of the chosen file as the start folder for the next dialog.
-            string saveDir = Path.GetDirectoryName(fileNameAndPath);
+            string saveDir = Path.GetDirectoryName(chosenFile);
             if (Directory.Exists(saveDir))
             {
                 Properties.Settings.Default.ProjectFilePath = saveDir;
                 Properties.Settings.Default.Save();
             }
 
-            ProjectOpen(fileNameAndPath);
+            ProjectOpen(chosenFile);
         }
         private void ProjectOpen(string fileName)
         {
             IsDrawerOpen = false;
-            fileNameAndPath = fileName;
-            if(dataService.ProjectLoad(fileName: fileNameAndPath)) SaveAndUpdateRecent();
+            // The path Save uses changes only once the file has loaded, so a failed load leaves
+            // it on the project still open.
+            if (dataService.ProjectLoad(fileName: fileName))
+            {
+                fileNameAndPath = fileName;
+                SaveAndUpdateRecent();
+            }
         }
         private void ProjectSave()
         {

@@ -107,9 +107,9 @@ namespace CMIOApp.ViewModel
         {
             BeginSelectedAxisChanged();
             axis = (dataService.SelectedAxis == null) ? dummyAxis : dataService.SelectedAxis;
+            // The handler moves from the previous parameters to the new ones.
+            motorParameters.PropertyChanged -= MotorParameters_PropertyChanged;
             motorParameters = axis.LocalMotorParameters;
-            // The handler attached to the previous parameters is not removed here, so that object
-            // can still trigger SetVisibility after the axis changes.
             motorParameters.PropertyChanged += MotorParameters_PropertyChanged;
             EndSelectedAxisChanged();
             SetVisibility();
