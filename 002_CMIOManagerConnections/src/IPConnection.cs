@@ -50,6 +50,7 @@ namespace CMIOManager.Connections
                 // one that has been closed cannot be opened again.
                 if (!_tcpClient.Connected)
                 {
+                    _tcpClient.Close();
                     _tcpClient = new TcpClient();
                     _tcpClient.Connect(IPAddress.Parse(IP), port);
                     IsConnected = true;
@@ -143,7 +144,7 @@ namespace CMIOManager.Connections
                 while (true)
                 {
                     // Blocks until data arrives. A count of 0 means the remote side closed the
-                    // link, which ends this thread.
+                    // link, which ends this thread as a failed read does.
                     Int32 i = ns.Read(rxBuffer, 0, rxBuffer.Length);
                     if (i == 0) break;
                     // Copies only the bytes read, because rxBuffer is overwritten by the next
@@ -158,6 +159,12 @@ namespace CMIOManager.Connections
             catch (Exception)
             {
             }
+
+            // The remote side dropped the link (a local Disconnect aborts this thread first). As
+            // with a serial port that leaves the system's list, the link no longer counts as open
+            // and the owner hears of it, off this thread, which closing the port aborts.
+            IsConnected = false;
+            ThreadPool.QueueUserWorkItem(_ => PortEvent?.Invoke(sender, new PortEventArgs(PortEvents.PORT_NOT_IN_LIST, -1)));
         }
         #endregion
         #endregion

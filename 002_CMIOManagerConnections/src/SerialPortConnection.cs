@@ -47,6 +47,7 @@ namespace CMIOManager.Connections
         {
             if (disposing)
             {
+                Connections.Instance.PropertyChanged -= Instance_PropertyChanged;
                 this.CloseComm();
             }
         }
@@ -82,7 +83,7 @@ namespace CMIOManager.Connections
                     this.serPort.PortName = sCommNum;
                 }
 
-                // Each open adds one handler, and CloseComm removes one.
+                // Each open adds one handler, and CloseComm or a failed open removes it.
                 this.serPort.DataReceived += new SerialDataReceivedEventHandler(ComPort_DataReceived);
 
                 this.serPort.Open();
@@ -90,6 +91,7 @@ namespace CMIOManager.Connections
             }
             catch
             {
+                this.serPort.DataReceived -= ComPort_DataReceived;
                 // Any failure reaches callers as UnauthorizedAccessException.
                 throw new UnauthorizedAccessException("Port unavailable");
             }

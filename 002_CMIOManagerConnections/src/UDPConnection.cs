@@ -28,6 +28,8 @@ namespace CMIOManager.Connections
         {
             if (disposing)
             {
+                Disconnect();
+                UDPSocket.Close();
                 UDPListener.Disconnect();
             }
         }
@@ -44,7 +46,8 @@ namespace CMIOManager.Connections
             {
                 send_ep = new IPEndPoint(IPAddress.Parse(IP), port);
 
-                // Every Connect adds another handler, and Disconnect removes one.
+                // One handler however often Connect is called; Disconnect removes it.
+                UDPListener.receivedData -= udpListener_receivedData;
                 UDPListener.receivedData += new UDPListener.UDPDataReceived(udpListener_receivedData);
                 UDPListener.Connect();
 
@@ -52,8 +55,8 @@ namespace CMIOManager.Connections
             }
             catch
             {
-                IsConnected = false;
-                throw new SocketException();
+                Disconnect();
+                throw;
             }
         }
 

@@ -1,7 +1,11 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using CM3Motor;
+using CMIOManager.Connections;
 using CMIOManager.Motor;
 using Xunit;
 
@@ -179,6 +183,29 @@ namespace CMIO.Tests
             cm.CML.WriteCML("K9.1=61\r\n?K9.1\r\n");
             MotorFixture.WaitFor(() => { lock (received) return received.ToString().Contains("K9.1=61\r\n"); });
             cm.Disconnect();
+        }
+
+        [Fact]
+        public void ALinkTheRemoteSideDropsDisconnectsTheMotor()
+        {
+            fixture.Server.Dispose();
+            var remote = new TcpListener(IPAddress.Loopback, MotorServer.Port);
+            try
+            {
+                remote.Start();
+                var cm = new CM3();
+                cm.Connect(new ConnectionInformation { Type = ConnectionType.IP, IPAddr = "127.0.0.1" });
+                using (var link = remote.AcceptTcpClient())
+                {
+                    link.LingerState = new LingerOption(true, 0);
+                }
+                MotorFixture.WaitFor(() => !cm.IsPortOpen);
+            }
+            finally
+            {
+                remote.Stop();
+                fixture.Server.Start();
+            }
         }
 
         [Fact]

@@ -14,6 +14,12 @@ namespace CMIO.Tests
         {
             string received = null;
             var got = new ManualResetEventSlim();
+            bool disposedHeard = false;
+            var disposed = new UDPConnection();
+            disposed.receivedData += data => disposedHeard = true;
+            disposed.Connect("127.0.0.1", 9);
+            disposed.Dispose();
+
             using (var udp = new UDPConnection())
             using (var sender = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
@@ -29,6 +35,7 @@ namespace CMIO.Tests
                 sender.Send(Encoding.ASCII.GetBytes("ST.1=1"), 6, listener);
                 Assert.True(got.Wait(2000));
                 Assert.Equal("ST.1=1", received);
+                Assert.False(disposedHeard);
             }
         }
     }

@@ -13,12 +13,12 @@ namespace CMIO.Tests
     /// </summary>
     public class MotorFixture : IDisposable
     {
-        private readonly MotorServer server;
+        public MotorServer Server { get; }
 
         public MotorFixture()
         {
-            server = new MotorServer(Motor);
-            server.Start();
+            Server = new MotorServer(Motor);
+            Server.Start();
         }
 
         public Motor Motor { get; } = new Motor();
@@ -44,7 +44,7 @@ namespace CMIO.Tests
 
         public void Dispose()
         {
-            server.Dispose();
+            Server.Dispose();
         }
     }
 
