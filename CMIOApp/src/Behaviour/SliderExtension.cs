@@ -57,7 +57,7 @@ namespace CMIOApp.Behaviour {
             // The command is looked up at each drag, so a later value of the property is used
             // without rewiring. Its parameter is always null.
             track.Thumb.DragStarted += (dragStartedSender,
-                                                   dragStarteddArgs) =>
+                                                   dragStartedArgs) =>
                 GetDragStartedCommand(slider).Execute(null); // Thumb.DragStarted AttachedCommand
         }
 

@@ -210,16 +210,16 @@ namespace CMIOApp.Model
 
                 // Part number and motor type are kept aside, so resetting to defaults doesn't
                 // change which motor this axis describes.
-                var oldType = LocalMotorParameters.MotorPartNumber;
-                var oldSize = LocalMotorParameters.MotorType;
+                var oldPartNumber = LocalMotorParameters.MotorPartNumber;
+                var oldType = LocalMotorParameters.MotorType;
 
                 // Nothing is sent to the motor here; the defaults reach it on the next
                 // SaveToMotor.
                 LocalMotorParameters.Copy(newParms);
 
                 //restore these...
-                LocalMotorParameters.MotorPartNumber = oldType;
-                LocalMotorParameters.MotorType = oldSize;
+                LocalMotorParameters.MotorPartNumber = oldPartNumber;
+                LocalMotorParameters.MotorType = oldType;
 
                 //we will push this to the motor when we call write all parameters (like if we restored to a file)
 

@@ -238,7 +238,7 @@ namespace CMIOApp.ViewModel
             }
         }
 
-        public int InputToqueLimit
+        public int InputTorqueLimit
         {
             get
             {
@@ -270,7 +270,7 @@ namespace CMIOApp.ViewModel
                 motorParameters.OutputFunctions.Function = value ? 0 : 1;
                 CheckMoveEnabled();
                 CheckZoneEnabled();
-                IndividualZoneEnabled();
+                CheckIndividualZoneEnabled();
                 RaisePropertyChanged();
             }
         }
@@ -334,7 +334,7 @@ namespace CMIOApp.ViewModel
                 motorParameters.OutputFunctions.OUT1Function = value;
                 CheckZoneEnabled();
                 CheckMoveEnabled();
-                IndividualZoneEnabled();
+                CheckIndividualZoneEnabled();
             }
         }
 
@@ -361,7 +361,7 @@ namespace CMIOApp.ViewModel
                 motorParameters.OutputFunctions.OUT2Function = value;
                 CheckZoneEnabled();
                 CheckMoveEnabled();
-                IndividualZoneEnabled();
+                CheckIndividualZoneEnabled();
             }
         }
 
@@ -385,7 +385,7 @@ namespace CMIOApp.ViewModel
                 motorParameters.OutputFunctions.OUT3Function = value;
                 CheckZoneEnabled();
                 CheckMoveEnabled();
-                IndividualZoneEnabled();
+                CheckIndividualZoneEnabled();
             }
         }
 
@@ -478,7 +478,7 @@ namespace CMIOApp.ViewModel
             // output is off.
             IsZoneEnabled = (OUT1Function == 4 || OUT2Function == 4 || OUT3Function == 4) && !EncoderEnabled;
         }
-        private void IndividualZoneEnabled()
+        private void CheckIndividualZoneEnabled()
         {
             // Individual zone is available only when an output is set to function 3 and the
             // encoder output is off.

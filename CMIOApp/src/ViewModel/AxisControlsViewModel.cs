@@ -51,7 +51,7 @@ namespace CMIOApp.ViewModel
             InchPositiveCommand = new RelayCommand(() => axis?.Motor.Inch(InchDistance, MaxSliderValue));
             InchNegativeCommand = new RelayCommand(() => axis?.Motor.Inch(-InchDistance, MaxSliderValue));
             JogSliderMouseUpCommand = new RelayCommand(JogSliderMouseUp);
-            ConnectPortCommand = new RelayCommand(ConnectPort, () => CanEexecuteConnectPortCommand());
+            ConnectPortCommand = new RelayCommand(ConnectPort, () => CanExecuteConnectPortCommand());
             SaveToMotorCommand = new RelayCommand(() => SaveToMotor());
             ReadFromMotorCommand = new RelayCommand(() => ReadFromMotor());
             // Sends a raw CML write string to the motor that is used to power-cycle it.
@@ -448,7 +448,7 @@ namespace CMIOApp.ViewModel
             RaisePropertyChanged("IsConnected");
         }
 
-        private bool CanEexecuteConnectPortCommand()
+        private bool CanExecuteConnectPortCommand()
         {
             if (string.IsNullOrEmpty(port) == true)
             {

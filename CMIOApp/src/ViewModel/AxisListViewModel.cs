@@ -16,12 +16,12 @@ namespace CMIOApp.ViewModel
     /// </summary>
     public class AxisListViewModel : MyViewModelBase
     {
-        private ObservableCollection<AxisTreeItem> atis;
+        private ObservableCollection<AxisTreeItem> axisTreeItems;
         private Project selectedProject;
 
         public AxisListViewModel(IDataService dataService): base(dataService)
         {
-            atis = new ObservableCollection<AxisTreeItem>();
+            axisTreeItems = new ObservableCollection<AxisTreeItem>();
             AddAxisCommand = new RelayCommand(dataService.AddAxis);
             DeleteAxisCommand = new RelayCommand(dataService.DeleteAxis, () => SelectedAxis != null);
             DuplicateAxisCommand = new RelayCommand(dataService.DuplicateAxis, () => SelectedAxis != null);
@@ -47,7 +47,7 @@ namespace CMIOApp.ViewModel
                 selectedProject = dataService.SelectedProject;
                 // The old items are cleared before the selection is reset, so no stale item stays
                 // selected for the new project.
-                atis.Clear();
+                axisTreeItems.Clear();
                 SelectedAxis = null;
                 SelectedAxisView = Views.General;                 
 
@@ -111,11 +111,11 @@ namespace CMIOApp.ViewModel
         {
             get
             {
-                return atis;
+                return axisTreeItems;
             }
             private set
             {
-                Set<ObservableCollection<AxisTreeItem>>(ref atis, value);
+                Set<ObservableCollection<AxisTreeItem>>(ref axisTreeItems, value);
             }
         }
 
@@ -132,8 +132,8 @@ namespace CMIOApp.ViewModel
 
                     // After an add, the last item is selected, which is the newly added axis when
                     // only one is added.
-                    if(atis.Count > 0)
-                        atis[atis.Count - 1].IsSelected = true;
+                    if(axisTreeItems.Count > 0)
+                        axisTreeItems[axisTreeItems.Count - 1].IsSelected = true;
 
                     break;
 
@@ -146,21 +146,21 @@ namespace CMIOApp.ViewModel
 
                         // Matches by Id rather than by reference. ToList takes a copy so items can
                         // be removed while looping.
-                        foreach (AxisTreeItem ati in atis.Where(x => x.Axis.Id.Equals(a.Id)).ToList())
+                        foreach (AxisTreeItem axisTreeItem in axisTreeItems.Where(x => x.Axis.Id.Equals(a.Id)).ToList())
                         {
-                            if (ati.IsSelected)
+                            if (axisTreeItem.IsSelected)
                             {
                                 // The item above the removed one gets the selection; if the first
                                 // item was removed, this is -1, and the branch below falls back to
                                 // index 0.
-                                priorIndex = atis.IndexOf(ati) - 1;
+                                priorIndex = axisTreeItems.IndexOf(axisTreeItem) - 1;
                             }
 
-                            ati.IsSelected = false;
-                            atis.Remove(ati);
+                            axisTreeItem.IsSelected = false;
+                            axisTreeItems.Remove(axisTreeItem);
                         }
                     
-                        if (atis.Count == 0)
+                        if (axisTreeItems.Count == 0)
                         {
                             SelectedAxis = null;
                             SelectedAxisView = Views.General;
@@ -168,15 +168,15 @@ namespace CMIOApp.ViewModel
                             break;
                        }
 
-                        if (priorIndex >= 0 && priorIndex < atis.Count)
+                        if (priorIndex >= 0 && priorIndex < axisTreeItems.Count)
                         {
-                            atis[priorIndex].IsSelected = true;
-                            SelectedAxis = atis[priorIndex].Axis;
+                            axisTreeItems[priorIndex].IsSelected = true;
+                            SelectedAxis = axisTreeItems[priorIndex].Axis;
                         }
-                        else if(atis.Count > 0)
+                        else if(axisTreeItems.Count > 0)
                         {
-                            atis[0].IsSelected = true;
-                            SelectedAxis = atis[0].Axis;
+                            axisTreeItems[0].IsSelected = true;
+                            SelectedAxis = axisTreeItems[0].Axis;
                         }
                     }
                     break;

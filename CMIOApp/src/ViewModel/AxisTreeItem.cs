@@ -10,7 +10,7 @@ namespace CMIOApp.ViewModel
         private Axis axis;
         private bool isSelected;
         private AxisListViewModel parent;
-        private ObservableCollection<AxisViewTreeItem> aoti;
+        private ObservableCollection<AxisViewTreeItem> axisViewTreeItems;
 
         public AxisTreeItem(Axis axis, AxisListViewModel parent)
         {
@@ -73,10 +73,10 @@ namespace CMIOApp.ViewModel
 
         public ObservableCollection<AxisViewTreeItem> AxisViewTreeItems
         {
-            get { return aoti; }
+            get { return axisViewTreeItems; }
             set
             {
-                this.Set(ref aoti, value);
+                this.Set(ref axisViewTreeItems, value);
             }
         }
 
