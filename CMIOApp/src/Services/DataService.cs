@@ -178,8 +178,7 @@ namespace CMIOApp.Services
             if (axis == null)
                 return;
 
-            var removeAxis = axis;
-            SelectedProject.RemoveAxis(removeAxis);
+            SelectedProject.RemoveAxis(axis);
         }
         public void DuplicateAxis()
         {

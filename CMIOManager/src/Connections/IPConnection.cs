@@ -136,8 +136,6 @@ namespace CMIOManager.Connections
 
         private void rxTCP()
         {
-            object sender = this;
-
             try
             {
                 NetworkStream ns = _tcpClient.GetStream();
@@ -153,7 +151,7 @@ namespace CMIOManager.Connections
                     Buffer.BlockCopy(rxBuffer, 0, tmpbuf, 0, i);
 
                     // Raised on the receive thread, not on the caller's thread.
-                    CMLReceived?.Invoke(sender, new CMLReceivedEventArgs(tmpbuf, i));
+                    CMLReceived?.Invoke(this, new CMLReceivedEventArgs(tmpbuf, i));
                 }
             }
             catch (Exception)
@@ -164,7 +162,7 @@ namespace CMIOManager.Connections
             // with a serial port that leaves the system's list, the link no longer counts as open
             // and the owner hears of it, off this thread, which closing the port aborts.
             IsConnected = false;
-            ThreadPool.QueueUserWorkItem(_ => PortEvent?.Invoke(sender, new PortEventArgs(PortEvents.PORT_NOT_IN_LIST, -1)));
+            ThreadPool.QueueUserWorkItem(_ => PortEvent?.Invoke(this, new PortEventArgs(PortEvents.PORT_NOT_IN_LIST, -1)));
         }
         #endregion
         #endregion
